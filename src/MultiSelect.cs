@@ -1,0 +1,5 @@
+namespace Quaretix.InShop.Modules {
+  /// <summary>A select of shop data that allows several choices.</summary>
+  public class MultiSelect : InshopSelectProvider {
+  }
+}
