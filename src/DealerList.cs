@@ -3,7 +3,7 @@ namespace Quaretix.InShop.Modules {
   using Quaretix.InShop.ShopManager;
 
   [
-    ToolboxData( "<{0}:DealerList runat=server></{0}:ProductList>" ),
+    ToolboxData( "<{0}:DealerList runat=server></{0}:DealerList>" ),
   ]
   public class DealerList : InShopBaseCollectionTagProvider
   {

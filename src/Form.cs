@@ -240,10 +240,11 @@ namespace Quaretix.InShop.Modules {
     }
 
     /// <summary>
-    /// Base pre-render is never called here; the method only rejects validators.
+    /// Rejects validators, then raises the form's PreRender event.
     /// </summary>
     protected override void OnPreRender( EventArgs e ) {
       CheckValidators( this );
+      base.OnPreRender( e );
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ namespace Quaretix.InShop.ShopManager {
   /// </summary>
   public partial class ShopManager {
     const string orderingParam = "Ordering";
+    static readonly string[] formFields = { "Shop.Form", "__VIEWSTATE", "__EVENTTARGET", "__EVENTARGUMENT" };
     readonly ShopBasePage page;
     readonly Dictionary<string, object> pageCache = new Dictionary<string, object>();
     Hashtable viewStateData = null;
@@ -166,13 +167,13 @@ namespace Quaretix.InShop.ShopManager {
     }
 
     /// <summary>
-    /// The action of an ordering form: the current list page; its query parameters, without the
-    /// ordering itself when asked, become the form's hidden fields.
+    /// The action of an ordering form: the current list page; its query parameters, less the shop
+    /// form's own fields and, when asked, the ordering itself, become the form's hidden fields.
     /// </summary>
     public string GetOrderingFormData( bool withoutOrdering, out Dictionary<string, string> parameters ) {
       parameters = new Dictionary<string, string>();
       foreach ( string key in Request.QueryString.AllKeys ) {
-        if ( key != null && key != "Shop.Form" && !( withoutOrdering && key == orderingParam ) ) {
+        if ( key != null && Array.IndexOf( formFields, key ) < 0 && !( withoutOrdering && key == orderingParam ) ) {
           parameters[key] = Request.QueryString[key];
         }
       }
