@@ -28,5 +28,23 @@
   </shop:Select>
   <input type="submit" value="Order" />
 </shop:ProductListOrderingForm>
+
+<h2>Account</h2>
+<p><a id="signIn" href="<shop:GetOpenIDLoginData runat="server" />">Sign in</a>
+  <a href="<shop:GetNewPasswordRequestUrl runat="server" />">Forgot your password?</a></p>
+<ul>
+  <li>User: <span id="GetUserName"><shop:GetUserName runat="server" /></span></li>
+  <li>Anonymous: <span id="IsAnonymousUser"><shop:IsAnonymousUser runat="server" /></span></li>
+  <li>Firm: <span id="GetFirm"><shop:GetFirm runat="server" /></span></li>
+  <li>Subject: <span id="GetSubject"><shop:GetSubject runat="server" /></span></li>
+  <li>Delivery address: <span id="GetAddress"><shop:GetAddress Type="2" PropertyName="Street" runat="server" />,
+    <shop:GetAddress Type="2" PropertyName="City" runat="server" /></span></li>
+  <li>Registration finished: <span id="IsRegistrationFinished"><shop:IsRegistrationFinished runat="server" /></span></li>
+  <li>anna@example.com has an account: <span id="LoginExists"><shop:LoginExists Username="anna@example.com" runat="server" /></span>,
+    short name <span id="LoginShortName"><shop:LoginShortName Username="anna@example.com" runat="server" /></span></li>
+  <li>A free login: <span id="GetNewUserName"><shop:GetNewUserName runat="server" /></span></li>
+  <li>New password: <span id="GetNewPasswordRequestUrl"><shop:GetNewPasswordRequestUrl runat="server" /></span></li>
+</ul>
+<p id="lastError"><%= ShopManager.LastError == null ? "" : ShopManager.LastError.Message %></p>
 </body>
 </html>

@@ -78,6 +78,7 @@ public class Browser {
     var values = Fields( Form( formId ) );
     for ( int i = 0; i < fields.Length; i += 2 ) values[fields[i]] = fields[i + 1];
     string action = WebUtility.HtmlDecode( Attribute( Form( formId ), "action" ) );
+    if ( action == "" ) action = Response.RequestMessage.RequestUri.ToString();
     var content = new FormUrlEncodedContent( values );
     if ( Attribute( Form( formId ), "method" ) == "get" ) return Get( action + "?" + content.ReadAsStringAsync().Result );
     return Read( client.PostAsync( action, content ).Result );

@@ -140,7 +140,7 @@ namespace Quaretix.InShop.ShopManager {
     }
 
     LosFormatter NewFormatter() {
-      return new LosFormatter( true, "Quaretix.InShop.ShopManager" );
+      return new LosFormatter( true, (string)null );
     }
 
     /// <summary>The page's own part of the posted view state.</summary>
@@ -197,6 +197,28 @@ namespace Quaretix.InShop.ShopManager {
       switch ( tagName ) {
         case "GetAntiForgeryToken":
           return GetAntiForgeryToken();
+        case "GetUserName":
+          return UserName;
+        case "IsAnonymousUser":
+          return UserName == null;
+        case "GetFirm":
+          return AccountValue( "Firm" );
+        case "GetSubject":
+          return AccountValue( "Subject" );
+        case "GetAddress":
+          return GetAddress( parameters["Type"] );
+        case "IsRegistrationFinished":
+          return "true".Equals( AccountValue( "RegistrationFinished" ) );
+        case "LoginExists":
+          return FindAccount( Required( parameters, "Username" ) ) != null;
+        case "LoginShortName":
+          return Required( parameters, "Username" ).Split( '@' )[0];
+        case "GetNewUserName":
+          return GetNewUserName();
+        case "GetNewPasswordRequestUrl":
+          return new Uri( Request.Url, VirtualPathUtility.ToAbsolute( GetWebConfigValue( "NewPasswordRequest.Page", "~/" ) ) ).AbsoluteUri;
+        case "GetOpenIDLoginData":
+          return GetOpenIDLoginData();
         default:
           throw new NotSupportedException( "Unknown tag " + tagName );
       }
