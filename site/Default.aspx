@@ -45,6 +45,23 @@
   <li>A free login: <span id="GetNewUserName"><shop:GetNewUserName runat="server" /></span></li>
   <li>New password: <span id="GetNewPasswordRequestUrl"><shop:GetNewPasswordRequestUrl runat="server" /></span></li>
 </ul>
+
+<h2>Customers</h2>
+<ul id="CustomerList"><shop:CustomerList runat="server"><li><shop:GetAccount PropertyName="Name" runat="server" /></li></shop:CustomerList></ul>
+<p>Not dealers:</p>
+<ul id="NotDealers"><shop:CustomerList IsDealer="false" runat="server"><li><shop:GetAccount PropertyName="Name" runat="server" /></li></shop:CustomerList></ul>
+<p>Dealers with a firm starting with S:</p>
+<ul id="DealerList"><shop:DealerList Restrictions="Firm LIKE 'S%'" runat="server"><li><shop:GetAccount PropertyName="Firm" runat="server" /></li></shop:DealerList></ul>
+<p>Your groups:</p>
+<ul id="AccountInGroupsList"><shop:AccountInGroupsList GroupTypes="1, 2" runat="server"><li><shop:GetAccountGroup PropertyName="Name" runat="server" /></li></shop:AccountInGroupsList></ul>
+
+<h2>Choices</h2>
+<shop:Form id="choices" runat="server">
+  Group: <shop:AccountGroupSelect Name="Group" Type="2" runat="server" />
+  Color: <shop:ParamValuesForCoupledSelect Name="Color" ParamID="Color" IDProduct="1" OnChange="this.form.submit()" runat="server" />
+  Size: <shop:ParamValuesForCoupledSelect Name="Size" ParamID="Size" DependsOnParamIDs="Color" IDProduct="1" runat="server" />
+  <input type="submit" value="Choose" />
+</shop:Form>
 <p id="lastError"><%= ShopManager.LastError == null ? "" : ShopManager.LastError.Message %></p>
 </body>
 </html>

@@ -144,12 +144,19 @@ namespace Quaretix.InShop.Modules {
       if ( Items.Count > 0 && Items.Count > selIndex )
         Items[selIndex].Selected = true;
 
-      // Only onchange is emitted here; OnClick is never written on this control.
+      // With inline script disabled, handlers are registered for the enclosing Form to emit as listeners.
       if ( !String.IsNullOrEmpty( _OnChange ) ) {
         if ( !SM.IsInlineScriptDisabled )
           this.Attributes[ "onchange" ] = OnChange;
         else {
           SM.RegisterControlJSEvent( this, "onchange", OnChange );
+        }
+      }
+      if ( !String.IsNullOrEmpty( _OnClick ) ) {
+        if ( !SM.IsInlineScriptDisabled )
+          this.Attributes[ "onclick" ] = OnClick;
+        else {
+          SM.RegisterControlJSEvent( this, "onclick", OnClick );
         }
       }
 
@@ -181,8 +188,8 @@ namespace Quaretix.InShop.Modules {
 
       if ( o != null ) {
         string item = o.ToString();
-        // A negative index ignores the posted value entirely.
-        if ( SelectedIndex > -1 ) if ( SelectedIndex > Items.Count - 1 || String.Compare( Items[SelectedIndex].Value, item, true ) != 0 ) {
+        // A negative index (nothing selected yet) takes the posted value too.
+        if ( SelectedIndex < 0 || SelectedIndex > Items.Count - 1 || String.Compare( Items[SelectedIndex].Value, item, true ) != 0 ) {
           for ( int i = 0; i < Items.Count; i++ ) {
             if ( String.Compare( Items[i].Value, item, true ) == 0 ) {
               SelectedIndex = i;

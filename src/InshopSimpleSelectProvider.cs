@@ -152,8 +152,8 @@ namespace Quaretix.InShop.Modules
           list.DataSource = _tmpTable;
           list.DataTextField = "name";
           list.DataValueField = "value";
-          list.SelectedIndex = _tmpTable.SelIndex;
           list.DataBind();
+          list.SelectedIndex = _tmpTable.SelIndex;
 
           list.ID = Name;
           // With inline script disabled, handlers are registered for the enclosing Form to emit as

@@ -84,6 +84,10 @@ public class FormTests : IClassFixture<Site> {
     Assert.Equal( 2, Regex.Matches( b.Form( "a" ), "<script type=.text/javascript. nonce=\"" + Regex.Escape( nonce ) + "\">" ).Count );
     Assert.Contains( "document.getElementById(\"actionButton\")", b.Form( "a" ) );
     Assert.Contains( "doPostBack_a( 'a', actionAndParams);", b.Form( "a" ) );
+    // Select handlers become listeners, once each, and an empty one none.
+    var listeners = Regex.Matches( b.Form( "a" ), "function (doEvent_\\w+)\\(event\\)" ).Select( m => m.Groups[1].Value );
+    Assert.Equal( new[] { "doEvent_onchange_Color", "doEvent_onchange_Group", "doEvent_onclick_Group" }, listeners.Order() );
+    Assert.DoesNotContain( "onchange=", b.Form( "a" ) );
   }
 
   [Theory]

@@ -39,7 +39,9 @@ public sealed class Site : IDisposable {
       Thread.Sleep( 1000 );
     }
     Directory.CreateDirectory( Path.Combine( repo, "tests/app/bin" ) );
+    Directory.CreateDirectory( Path.Combine( repo, "tests/app/App_Data" ) );
     File.Copy( Path.Combine( repo, "site/bin/Quaretix.InShop.Modules.dll" ), Path.Combine( repo, "tests/app/bin/Quaretix.InShop.Modules.dll" ), true );
+    File.Copy( Path.Combine( repo, "site/App_Data/shop.xml" ), Path.Combine( repo, "tests/app/App_Data/shop.xml" ), true );
   }
 
   static int FreePort() {

@@ -1,5 +1,6 @@
 namespace Quaretix.InShop.ShopManager {
   using System;
+  using System.Collections.Generic;
   using System.Data;
   using System.Web;
 
@@ -57,6 +58,65 @@ namespace Quaretix.InShop.ShopManager {
         if ( String.Equals( address["Login"] as string, UserName, StringComparison.OrdinalIgnoreCase ) && address["Type"] as string == type ) return address;
       }
       return null;
+    }
+
+    /// <summary>The accounts that the filter expression lets through, with that dealer flag unless it is empty.</summary>
+    DataRow[] Accounts( string isDealer, string restrictions ) {
+      return Array.FindAll( Data.Tables["Account"].Select( restrictions ),
+        account => isDealer == "" || String.Equals( account["IsDealer"] as string, isDealer, StringComparison.OrdinalIgnoreCase ) );
+    }
+
+    /// <summary>The signed-in account's groups of those types (comma-separated; all when empty).</summary>
+    List<DataRow> AccountGroups( string groupTypes ) {
+      string[] types = groupTypes.Replace( " ", "" ).Split( new[] { ',' }, StringSplitOptions.RemoveEmptyEntries );
+      List<DataRow> groups = new List<DataRow>();
+      foreach ( DataRow member in Data.Tables["AccountInGroup"].Rows ) {
+        if ( !String.Equals( member["Login"] as string, UserName, StringComparison.OrdinalIgnoreCase ) ) continue;
+        foreach ( DataRow g in Data.Tables["AccountGroup"].Rows ) {
+          if ( g["UID"].Equals( member["GroupUID"] ) && ( types.Length == 0 || Array.IndexOf( types, g["Type"] ) >= 0 ) ) groups.Add( g );
+        }
+      }
+      return groups;
+    }
+
+    /// <summary>The groups of that type; the first one that the signed-in account is in is selected.</summary>
+    InshopSelectTable AccountGroupSelect( string type ) {
+      List<DataRow> mine = AccountGroups( "" );
+      InshopSelectTable table = new InshopSelectTable();
+      foreach ( DataRow g in Data.Tables["AccountGroup"].Rows ) {
+        if ( !g["Type"].Equals( type ) ) continue;
+        table.Add( new InshopSelectTable.Item { Name = g["Name"] as string, Value = g["UID"] as string } );
+        if ( table.SelIndex < 0 && mine.Contains( g ) ) table.SelIndex = table.Count - 1;
+      }
+      return table;
+    }
+
+    /// <summary>
+    /// The distinct values of a product's parameter among the variants that have the values already
+    /// posted for the parameters it depends on (each posted under its ParamID), narrowed further by
+    /// Restrictions; the value posted under the select's Name is selected.
+    /// </summary>
+    InshopSelectTable ParamValuesForCoupledSelect( InShopModuleParametersTable parameters ) {
+      DataTable values = Data.Tables["ParamValue"];
+      List<object> variants = new List<object>();
+      foreach ( DataRow v in values.Rows ) {
+        if ( v["IDProduct"].Equals( parameters["IDProduct"] ) && !variants.Contains( v["IDVariant"] ) ) variants.Add( v["IDVariant"] );
+      }
+      foreach ( string dependency in ( parameters["DependsOnParamIDs"] ?? "" ).Split( new[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) ) {
+        object chosen = LoadParamFromPageCache( dependency.Trim() );
+        if ( chosen == null ) continue;
+        variants.RemoveAll( variant => !Array.Exists( values.Select(), v => v["IDVariant"].Equals( variant ) &&
+          v["ParamID"].Equals( dependency.Trim() ) && v["Value"].Equals( chosen ) ) );
+      }
+      InshopSelectTable table = new InshopSelectTable();
+      object selected = LoadParamFromPageCache( parameters["Name"] );
+      foreach ( DataRow v in values.Select( parameters["Restrictions"] ) ) {
+        string value = v["Value"] as string;
+        if ( !v["ParamID"].Equals( parameters["ParamID"] ) || !variants.Contains( v["IDVariant"] ) || table.Exists( i => i.Value == value ) ) continue;
+        table.Add( new InshopSelectTable.Item { Name = value, Value = value } );
+        if ( value.Equals( selected ) ) table.SelIndex = table.Count - 1;
+      }
+      return table;
     }
 
     string GetNewUserName() {

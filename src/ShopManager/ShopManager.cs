@@ -219,6 +219,16 @@ namespace Quaretix.InShop.ShopManager {
           return new Uri( Request.Url, VirtualPathUtility.ToAbsolute( GetWebConfigValue( "NewPasswordRequest.Page", "~/" ) ) ).AbsoluteUri;
         case "GetOpenIDLoginData":
           return GetOpenIDLoginData();
+        case "CustomerList":
+          return Accounts( parameters["IsDealer"], "" );
+        case "DealerList":
+          return Accounts( "true", parameters["Restrictions"] );
+        case "AccountInGroupsList":
+          return AccountGroups( parameters["GroupTypes"] );
+        case "AccountGroupSelect":
+          return AccountGroupSelect( parameters["Type"] );
+        case "ParamValuesForCoupledSelect":
+          return ParamValuesForCoupledSelect( parameters );
         default:
           throw new NotSupportedException( "Unknown tag " + tagName );
       }

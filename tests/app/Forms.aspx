@@ -25,6 +25,8 @@
   <asp:LinkButton id="count" runat="server" OnClick="Count_Click" Text="Count" />
   <asp:Literal id="result" runat="server" /><asp:Literal id="prerendered" runat="server" />
   <button id="actionButton" data-action="Buy">Buy</button>
+  <shop:AccountGroupSelect Name="Group" OnChange="this.form.submit()" OnClick="return false" runat="server" />
+  <shop:ParamValuesForCoupledSelect Name="Color" ParamID="Color" IDProduct="1" OnChange="this.form.submit()" runat="server" />
 </shop:Form>
 <shop:Form id="b" Method="get" Action="Other.aspx" EncType="multipart/form-data" Target="_blank" runat="server">
   <input name="q" />
