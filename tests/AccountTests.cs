@@ -15,24 +15,16 @@ public class AccountTests : IClassFixture<Site> {
     return Regex.Replace( Regex.Match( html, "id=\"" + id + "\">(.*?)</span>", RegexOptions.Singleline ).Groups[1].Value, "\\s+", " " );
   }
 
-  /// <summary>Follows the page's sign-in link, signs the login in at the stand-in and comes back.</summary>
-  Browser SignIn( string login ) {
-    var b = site.NewBrowser();
-    b.Get( "" );
-    string url = WebUtility.HtmlDecode( Regex.Match( b.Html, "id=\"signIn\" href=\"([^\"]*)\"" ).Groups[1].Value );
-    Assert.Equal( site.Root + "openid/Default.aspx?openid.mode=checkid_setup&openid.return_to=" + WebUtility.UrlEncode( site.Root + "Default.aspx" ), url, true );
-    b.Get( url );
-    b.Submit( "login", "login", login );
-    return b;
-  }
-
   [Fact]
   public void J9_J10_SignInThroughTheProviderReturnsToThePageSignedIn() {
     var b = site.NewBrowser();
     b.Get( "" );
     Assert.Equal( "", Span( b.Html, "GetUserName" ) );
     Assert.Equal( "True", Span( b.Html, "IsAnonymousUser" ) );
-    b = SignIn( "anna@example.com" );
+    string url = WebUtility.HtmlDecode( Regex.Match( b.Html, "id=\"signIn\" href=\"([^\"]*)\"" ).Groups[1].Value );
+    Assert.Equal( site.Root + "openid/Default.aspx?openid.mode=checkid_setup&openid.return_to=" + WebUtility.UrlEncode( site.Root + "Default.aspx" ), url, true );
+    b.Get( url );
+    b.Submit( "login", "login", "anna@example.com" );
     Assert.Equal( site.Root + "Default.aspx", b.Response.RequestMessage.RequestUri.ToString() );
     Assert.Equal( "anna@example.com", Span( b.Html, "GetUserName" ) );
     Assert.Equal( "False", Span( b.Html, "IsAnonymousUser" ) );
@@ -42,9 +34,9 @@ public class AccountTests : IClassFixture<Site> {
   public void J11_TheSignedInAccountsData() {
     var html = site.NewBrowser().Get( "" );
     Assert.Equal( ( "", "", ", ", "False" ), ( Span( html, "GetFirm" ), Span( html, "GetSubject" ), Span( html, "GetAddress" ), Span( html, "IsRegistrationFinished" ) ) );
-    html = SignIn( "anna@example.com" ).Html;
+    html = site.SignIn( "anna@example.com" ).Html;
     Assert.Equal( ( "Novak Trading", "CZ12345678", "Depot Road 5, Praha", "True" ), ( Span( html, "GetFirm" ), Span( html, "GetSubject" ), Span( html, "GetAddress" ), Span( html, "IsRegistrationFinished" ) ) );
-    html = SignIn( "petr@example.com" ).Html;
+    html = site.SignIn( "petr@example.com" ).Html;
     Assert.Equal( ( "", "Petr Dvorak", ", ", "False" ), ( Span( html, "GetFirm" ), Span( html, "GetSubject" ), Span( html, "GetAddress" ), Span( html, "IsRegistrationFinished" ) ) );
   }
 

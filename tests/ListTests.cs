@@ -23,13 +23,6 @@ public class ListTests : IClassFixture<Site> {
       .Select( m => m.Groups[2].Value + ( m.Groups[1].Success ? "*" : "" ) ) );
   }
 
-  Browser SignedIn( string login ) {
-    var b = site.NewBrowser();
-    b.Get( "openid/Default.aspx?openid.return_to=" + site.Root );
-    b.Submit( "login", "login", login );
-    return b;
-  }
-
   [Fact]
   public void J15_J16_AccountListsRepeatTheirContentForEachAccount() {
     string html = site.NewBrowser().Get( "" );
@@ -41,12 +34,12 @@ public class ListTests : IClassFixture<Site> {
   [Fact]
   public void J17_TheSignedInAccountsGroups() {
     Assert.Empty( Items( site.NewBrowser().Get( "" ), "AccountInGroupsList" ) );
-    Assert.Equal( new[] { "Retail", "Newsletter" }, Items( SignedIn( "anna@example.com" ).Html, "AccountInGroupsList" ) );
+    Assert.Equal( new[] { "Retail", "Newsletter" }, Items( site.SignIn( "anna@example.com" ).Html, "AccountInGroupsList" ) );
   }
 
   [Fact]
   public void J18_GroupSelectKeepsAPostedChoiceAcrossPostBacks() {
-    var b = SignedIn( "anna@example.com" );
+    var b = site.SignIn( "anna@example.com" );
     Assert.Contains( "<select name=\"Group\" id=\"Group\" multiple=\"multiple\">", b.Html );
     Assert.Equal( "g1 g2*", Choice( b.Html, "Group" ) );
     b.Submit( "choices", "Group", "g1" );

@@ -56,6 +56,14 @@ public sealed class Site : IDisposable {
     process.Kill( true );
   }
 
+  /// <summary>A browser signed in at the sign-in stand-in and sent back to the site.</summary>
+  public Browser SignIn( string login ) {
+    var b = NewBrowser();
+    b.Get( "openid/Default.aspx?openid.return_to=" + WebUtility.UrlEncode( Root ) );
+    b.Submit( "login", "login", login );
+    return b;
+  }
+
   /// <summary>A browser of its own: cookies kept, redirects followed.</summary>
   public Browser NewBrowser() {
     return new Browser( Root );

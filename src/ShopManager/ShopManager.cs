@@ -126,29 +126,32 @@ namespace Quaretix.InShop.ShopManager {
     /// <summary>The values saved by SaveViewState, carried over from the posted view state.</summary>
     Hashtable ViewStateData {
       get {
-        if ( viewStateData == null ) {
-          viewStateData = new Hashtable();
-          string posted = Request.Form["__VIEWSTATE"];
-          if ( !String.IsNullOrEmpty( posted ) ) {
-            Pair state = (Pair)NewFormatter().Deserialize( posted );
-            postedPageState = state.First;
-            viewStateData = (Hashtable)state.Second;
-          }
-        }
+        if ( viewStateData == null ) LoadPostedViewState();
         return viewStateData;
       }
-    }
-
-    LosFormatter NewFormatter() {
-      return new LosFormatter( true, (string)null );
     }
 
     /// <summary>The page's own part of the posted view state.</summary>
     internal object PostedPageState {
       get {
-        if ( ViewStateData.Count >= 0 ) return postedPageState;
-        return null;
+        if ( viewStateData == null ) LoadPostedViewState();
+        return postedPageState;
       }
+    }
+
+    /// <summary>Read when first needed: controls ask for their values before the page loads its state.</summary>
+    void LoadPostedViewState() {
+      viewStateData = new Hashtable();
+      string posted = Request.Form["__VIEWSTATE"];
+      if ( !String.IsNullOrEmpty( posted ) ) {
+        Pair state = (Pair)NewFormatter().Deserialize( posted );
+        postedPageState = state.First;
+        viewStateData = (Hashtable)state.Second;
+      }
+    }
+
+    LosFormatter NewFormatter() {
+      return new LosFormatter( true, (string)null );
     }
 
     internal string SerializeViewState( object pageState ) {
