@@ -263,8 +263,9 @@ namespace Quaretix.InShop.Modules {
     }
 
     protected override void RenderAttributes( HtmlTextWriter writer ) {
-      // Without an id the emitted script could not find the form with getElementById.
-      if ( ID == null ) ID = ClientID; //jinak se nemohu odkazat na formular klienstky
+      // Without an id the emitted script could not find the form with getElementById. The id is
+      // written, not set: setting ID inside a naming container would prefix ClientID once more.
+      if ( ID == null ) writer.WriteAttribute( "id", ClientID ); //jinak se nemohu odkazat na formular klienstky
 
       base.RenderAttributes( writer );
       writer.WriteAttribute( "method", Method.ToString() );
