@@ -102,11 +102,13 @@ namespace Quaretix.InShop.ShopManager {
       foreach ( DataRow v in values.Rows ) {
         if ( v["IDProduct"].Equals( parameters["IDProduct"] ) && !variants.Contains( v["IDVariant"] ) ) variants.Add( v["IDVariant"] );
       }
+      DataRow[] rows = values.Select();
       foreach ( string dependency in ( parameters["DependsOnParamIDs"] ?? "" ).Split( new[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) ) {
-        object chosen = LoadParamFromPageCache( dependency.Trim() );
+        string paramID = dependency.Trim();
+        object chosen = LoadParamFromPageCache( paramID );
         if ( chosen == null ) continue;
-        variants.RemoveAll( variant => !Array.Exists( values.Select(), v => v["IDVariant"].Equals( variant ) &&
-          v["ParamID"].Equals( dependency.Trim() ) && v["Value"].Equals( chosen ) ) );
+        variants.RemoveAll( variant => !Array.Exists( rows, v => v["IDVariant"].Equals( variant ) &&
+          v["ParamID"].Equals( paramID ) && v["Value"].Equals( chosen ) ) );
       }
       InshopSelectTable table = new InshopSelectTable();
       object selected = LoadParamFromPageCache( parameters["Name"] );
