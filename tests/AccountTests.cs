@@ -3,7 +3,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J9–J14: sign-in through the provider stand-in and the account tags.</summary>
+/// <summary>Sign-in through the provider stand-in and the account tags.</summary>
 public class AccountTests : IClassFixture<Site> {
   readonly Site site;
 
@@ -16,7 +16,7 @@ public class AccountTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J9_J10_SignInThroughTheProviderReturnsToThePageSignedIn() {
+  public void SignInThroughTheProviderReturnsToThePageSignedIn() {
     var b = site.NewBrowser();
     b.Get( "" );
     Assert.Equal( "", Span( b.Html, "GetUserName" ) );
@@ -31,7 +31,7 @@ public class AccountTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J11_TheSignedInAccountsData() {
+  public void TheSignedInAccountsData() {
     var html = site.NewBrowser().Get( "" );
     Assert.Equal( ( "", "", ", ", "False" ), ( Span( html, "GetFirm" ), Span( html, "GetSubject" ), Span( html, "GetAddress" ), Span( html, "IsRegistrationFinished" ) ) );
     html = site.SignIn( "anna@example.com" ).Html;
@@ -41,7 +41,7 @@ public class AccountTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J12_LoginExistsAndShortName() {
+  public void LoginExistsAndShortName() {
     var html = site.NewBrowser().Get( "" );
     Assert.Equal( "True", Span( html, "LoginExists" ) );
     Assert.Equal( "anna", Span( html, "LoginShortName" ) );
@@ -52,7 +52,7 @@ public class AccountTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J13_J14_NewUserNameAndPasswordRequestUrl() {
+  public void NewUserNameAndPasswordRequestUrl() {
     var html = site.NewBrowser().Get( "" );
     Assert.Equal( "user2", Span( html, "GetNewUserName" ) );
     Assert.Equal( site.Root + "NewPassword.aspx", Span( html, "GetNewPasswordRequestUrl" ) );

@@ -3,7 +3,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J1–J8: shop:Form, ProductListOrderingForm, shop:Select and ShopBasePage.</summary>
+/// <summary>The shop:Form, ProductListOrderingForm, shop:Select and ShopBasePage.</summary>
 public class FormTests : IClassFixture<Site> {
   readonly Site site;
 
@@ -12,7 +12,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J1_FormAttributesAndPostBackSource() {
+  public void FormAttributesAndPostBackSource() {
     var b = site.NewBrowser();
     b.Get( "?x=1" );
     Assert.Contains( "<form id=\"cart\" method=\"post\" action=\"/?x=1\">", b.Html );
@@ -27,7 +27,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J2_LinkButtonPostsBackThroughTheFormsOwnFunction() {
+  public void LinkButtonPostsBackThroughTheFormsOwnFunction() {
     var b = site.NewBrowser();
     b.Get( "" );
     string cart = b.Form( "cart" );
@@ -42,7 +42,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J3_ViewStateCarriesSavedValuesInBothModes() {
+  public void ViewStateCarriesSavedValuesInBothModes() {
     var b = site.NewBrowser();
     b.Get( "" );
     b.Submit( "cart", "__EVENTTARGET", "buy" );
@@ -58,7 +58,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J4_PostFormsCarryTheSessionsAntiForgeryToken() {
+  public void PostFormsCarryTheSessionsAntiForgeryToken() {
     var b = site.NewBrowser();
     b.Get( "" );
     string token = Browser.Fields( b.Form( "cart" ) )["_AntiForgeryToken"];
@@ -72,7 +72,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J5_ScriptsCarryTheRequestsNonce() {
+  public void ScriptsCarryTheRequestsNonce() {
     var b = site.NewBrowser();
     b.Get( "" );
     Assert.False( b.Response.Headers.Contains( "Content-Security-Policy" ) );
@@ -93,7 +93,7 @@ public class FormTests : IClassFixture<Site> {
   [Theory]
   [InlineData( "t/NotShop.aspx", "Shop.Form musi byt umisten na strance dedici ze ShopBasePage." )]
   [InlineData( "t/Validator.aspx", "Pouziti serverovych prvku s validatory neni v Shop.Form povoleno." )]
-  public void J6_MisplacedFormsAndValidatorsEndTheRequest( string page, string message ) {
+  public void MisplacedFormsAndValidatorsEndTheRequest( string page, string message ) {
     var b = site.NewBrowser();
     b.Get( page );
     Assert.Equal( HttpStatusCode.InternalServerError, b.Response.StatusCode );
@@ -101,7 +101,7 @@ public class FormTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J7_OrderingFormKeepsTheListsOtherParameters() {
+  public void OrderingFormKeepsTheListsOtherParameters() {
     var b = site.NewBrowser();
     b.Get( "Default.aspx?Category=5&Page=2&Ordering=price" );
     string form = b.Form( "ordering" );
@@ -122,7 +122,7 @@ public class FormTests : IClassFixture<Site> {
   [InlineData( "", "name" )]
   [InlineData( "?Ordering=PRICE", "price" )]
   [InlineData( "?Ordering=nothing", null )]
-  public void J8_PostedValueWinsOverTheDefault( string query, string selected ) {
+  public void PostedValueWinsOverTheDefault( string query, string selected ) {
     var b = site.NewBrowser();
     b.Get( query );
     var options = Regex.Matches( b.Form( "ordering" ), "<option selected=\"selected\" value=\"(\\w+)\"" );

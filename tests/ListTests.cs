@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J15–J19: the lists of accounts and groups, and the selects over the shop's data.</summary>
+/// <summary>The lists of accounts and groups, and the selects over the shop's data.</summary>
 public class ListTests : IClassFixture<Site> {
   readonly Site site;
 
@@ -24,7 +24,7 @@ public class ListTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J15_J16_AccountListsRepeatTheirContentForEachAccount() {
+  public void AccountListsRepeatTheirContentForEachAccount() {
     string html = site.NewBrowser().Get( "" );
     Assert.Equal( new[] { "Anna Novak", "Petr Dvorak", "Jana Svoboda" }, Items( html, "CustomerList" ) );
     Assert.Equal( new[] { "Petr Dvorak" }, Items( html, "NotDealers" ) );
@@ -32,13 +32,13 @@ public class ListTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J17_TheSignedInAccountsGroups() {
+  public void TheSignedInAccountsGroups() {
     Assert.Empty( Items( site.NewBrowser().Get( "" ), "AccountInGroupsList" ) );
     Assert.Equal( new[] { "Retail", "Newsletter" }, Items( site.SignIn( "anna@example.com" ).Html, "AccountInGroupsList" ) );
   }
 
   [Fact]
-  public void J18_GroupSelectKeepsAPostedChoiceAcrossPostBacks() {
+  public void GroupSelectKeepsAPostedChoiceAcrossPostBacks() {
     var b = site.SignIn( "anna@example.com" );
     Assert.Contains( "<select name=\"Group\" id=\"Group\" multiple=\"multiple\">", b.Html );
     Assert.Equal( "g1 g2*", Choice( b.Html, "Group" ) );
@@ -49,7 +49,7 @@ public class ListTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J18_PostBackRulesOfTheSelectedIndex() {
+  public void PostBackRulesOfTheSelectedIndex() {
     var b = site.NewBrowser();
     b.Get( "" );
     Assert.Equal( "g1* g2", Choice( b.Html, "Group" ) );
@@ -62,7 +62,7 @@ public class ListTests : IClassFixture<Site> {
   }
 
   [Fact]
-  public void J19_CoupledSelectNarrowsToTheChosenValues() {
+  public void CoupledSelectNarrowsToTheChosenValues() {
     var b = site.NewBrowser();
     b.Get( "" );
     Assert.Equal( ( "Red Blue Green", "S M L XL" ), ( Choice( b.Html, "Color" ), Choice( b.Html, "Size" ) ) );
