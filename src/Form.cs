@@ -320,8 +320,8 @@ namespace Quaretix.InShop.Modules {
         if (isIncludedAFToken)
         {
           writer.WriteLine();
-          var antyForgeryTokenValue = SM.ProcessTag("GetAntiForgeryToken", new InShopModuleParametersTable()) as string;
-          writer.WriteLine("<input type=\"hidden\" name=\"_AntiForgeryToken\" value=\"" + antyForgeryTokenValue + "\" />");
+          var antiForgeryTokenValue = SM.ProcessTag("GetAntiForgeryToken", new InShopModuleParametersTable()) as string;
+          writer.WriteLine("<input type=\"hidden\" name=\"_AntiForgeryToken\" value=\"" + antiForgeryTokenValue + "\" />");
         }
       }
 
